@@ -25,7 +25,7 @@ namespace UnityEngine
 
         /// <summary>The sound pool's playSound(id, volume): prints the clip and its volume</summary>
         public void Call(string methodName, params object[] args) =>
-            Console.WriteLine($"sound: {Path.GetFileNameWithoutExtension(loadedSounds[(int)args[0] - 1])} {args[1]}");
+            Console.WriteLine($"sound: {Path.GetFileNameWithoutExtension(loadedSounds[(int)args[0] - 1])} at volume {args[1]}");
     }
 
     public class AndroidJavaClass : AndroidJavaObject
