@@ -45,7 +45,6 @@ public class Box : MonoBehaviour
         if (ChildBoxes.Length == 1)
         {
             ChildBoxes = new Transform[0];
-            return;
         }
 
         Box childBoxBox = childBox.GetComponent<Box>();
@@ -54,7 +53,6 @@ public class Box : MonoBehaviour
         {
 
             ChildBoxes = new Transform[0];
-            return;
         }
 
         Transform[] newArray =
