@@ -15,7 +15,7 @@ public static class Game
     public const string Help = "commands: forward, back, left, right, up, down [seconds]; escape; wait [seconds]; restart, app, insta, dev, exit";
 
     //Layers
-    const int Default = 0, Boxes = 8, Floor = 9, Lifter = 10;
+    const int DefaultLayer = 0, BoxesLayer = 8, FloorLayer = 9, LifterLayer = 10;
 
     static readonly string[] ClipNames = { "click", "move", "move_wrong", "turn", "box_grab", "box_correct", "level_start", "level_complete" };
     static readonly Vector3[] MeshSizes = { new Vector3(5, 2, 5), new Vector3(5, 3, 7), new Vector3(7, 3, 7), new Vector3(9, 4, 9) };
@@ -25,12 +25,12 @@ public static class Game
     /// </summary>
     public static readonly Dictionary<string, (Action Press, Action Release)> Buttons = new Dictionary<string, (Action, Action)>
     {
-        ["forward"] = (() => global::Lifter.Instance.MoveForward(), () => global::Lifter.Instance.StopMoving()),
-        ["back"] = (() => global::Lifter.Instance.MoveBackward(), () => global::Lifter.Instance.StopMoving()),
-        ["left"] = (() => global::Lifter.Instance.TurnLeft(), () => global::Lifter.Instance.StopTurning()),
-        ["right"] = (() => global::Lifter.Instance.TurnRight(), () => global::Lifter.Instance.StopTurning()),
-        ["up"] = (() => global::Lifter.Instance.LiftUp(), () => global::Lifter.Instance.StopLifting()),
-        ["down"] = (() => global::Lifter.Instance.LiftDown(), () => global::Lifter.Instance.StopLifting()),
+        ["forward"] = (() => Lifter.Instance.MoveForward(), () => Lifter.Instance.StopMoving()),
+        ["back"] = (() => Lifter.Instance.MoveBackward(), () => Lifter.Instance.StopMoving()),
+        ["left"] = (() => Lifter.Instance.TurnLeft(), () => Lifter.Instance.StopTurning()),
+        ["right"] = (() => Lifter.Instance.TurnRight(), () => Lifter.Instance.StopTurning()),
+        ["up"] = (() => Lifter.Instance.LiftUp(), () => Lifter.Instance.StopLifting()),
+        ["down"] = (() => Lifter.Instance.LiftDown(), () => Lifter.Instance.StopLifting()),
     };
 
     /// <summary>
@@ -73,7 +73,7 @@ public static class Game
         import.Prefabs = MeshSizes.Select((size, i) => BoxPrefab("Box" + i)).ToArray();
         import.Import();
 
-        GameObject floor = new GameObject("Floor") { layer = Floor };
+        GameObject floor = new GameObject("Floor") { layer = FloorLayer };
         floor.transform.position = new Vector3(0, -0.5f, 0);
         floor.AddComponent<BoxCollider>();
 
@@ -81,18 +81,18 @@ public static class Game
         gameManager.BoxesParent = new GameObject("Boxes").transform;
         gameManager.Floor = floor.transform;
         gameManager.LoadingCover = new GameObject("LoadingCover");
-        gameManager.BoxesLayer = 1 << Boxes;
-        gameManager.LifterLayer = 1 << Lifter;
+        gameManager.BoxesLayer = 1 << BoxesLayer;
+        gameManager.LifterLayer = 1 << LifterLayer;
         gameManager.BoxesNText = new GameObject("BoxesNText").AddComponent<Text>();
 
-        GameObject lifterObject = new GameObject("Lifter") { layer = Lifter };
+        GameObject lifterObject = new GameObject("Lifter") { layer = LifterLayer };
         BoxCollider body = lifterObject.AddComponent<BoxCollider>();
         body.center = new Vector3(0, 8, 2);
         body.size = new Vector3(7, 16, 15);
         Lifter lifter = lifterObject.AddComponent<Lifter>();
-        lifter.BoxesLayer = 1 << Boxes;
-        lifter.FloorLayer = 1 << Floor;
-        lifter.DefaultLayer = 1 << Default;
+        lifter.BoxesLayer = 1 << BoxesLayer;
+        lifter.FloorLayer = 1 << FloorLayer;
+        lifter.DefaultLayer = 1 << DefaultLayer;
         lifter.Fork = new GameObject("Fork").transform;
         lifter.Fork.SetParent(lifterObject.transform);
         lifter.Fork.localPosition = new Vector3(0, 0, 7);
@@ -106,7 +106,7 @@ public static class Game
     static GameObject BoxPrefab(string name)
     {
         GameObject prefab = GameObject.CreateAsset(name);
-        prefab.layer = Boxes;
+        prefab.layer = BoxesLayer;
         prefab.AddComponent<MeshFilter>();
         prefab.AddComponent<Box>();
         for (int i = 0; i < 5; i++) prefab.AddComponent<BoxCollider>();
@@ -177,7 +177,7 @@ public static class Game
     /// </summary>
     public static string Screen()
     {
-        Lifter lifter = global::Lifter.Instance;
+        Lifter lifter = Lifter.Instance;
         MenuManager menu = MenuManager.Instance;
         Vector3 forward = lifter.transform.forward;
         string heading = MathF.Abs(forward.x) > MathF.Abs(forward.z) ? (forward.x > 0 ? "+x" : "-x") : (forward.z > 0 ? "+z" : "-z");

@@ -23,11 +23,18 @@ public class JobTests : Play
         Assert.Equal((0f, 20f, 0f), At(CameraControll.Instance.transform.position));
 
         Assert.Equal(new[] { "B0", "B1" }, game.BoxesList.Select(box => box.name));
-        Assert.All(game.BoxesList, box => Assert.True(Math.Abs(box.position.x) + box.GetComponent<Box>().Type.Size.x / 2 <= 51));
-        Vector3 size0 = Box("B0").GetComponent<Box>().Type.Size, size1 = Box("B1").GetComponent<Box>().Type.Size;
-        Vector3 gap = Box("B0").position - Box("B1").position;
-        Assert.True(Math.Abs(gap.x) >= (size0.x + size1.x) / 2 + 1 || Math.Abs(gap.z) >= (size0.z + size1.z) / 2 + 1);
+        foreach (Transform box in game.BoxesList)
+        {
+            Vector3 size = box.GetComponent<Box>().Type.Size;
+            Assert.True(Math.Abs(box.position.x) + size.x / 2 <= 51 && Math.Abs(box.position.z) + size.z / 2 <= 51);
+            Assert.True(Apart(box.position, size, new Vector3(0, 0, 2), new Vector3(7, 16, 15)));
+        }
+        Assert.True(Apart(Box("B0").position, Box("B0").GetComponent<Box>().Type.Size, Box("B1").position, Box("B1").GetComponent<Box>().Type.Size));
     }
+
+    /// <summary>True where two footprints are at least one unit apart</summary>
+    static bool Apart(Vector3 a, Vector3 sizeA, Vector3 b, Vector3 sizeB) =>
+        Math.Abs(a.x - b.x) >= (sizeA.x + sizeB.x) / 2 + 1 || Math.Abs(a.z - b.z) >= (sizeA.z + sizeB.z) / 2 + 1;
 
     [Fact]
     public void DriveStepsAndRepeatsWhileHeld()
