@@ -23,7 +23,7 @@ public static class Game
     /// <summary>
     /// Held buttons: what pressing and releasing each does
     /// </summary>
-    public static readonly Dictionary<string, (Action Press, Action Release)> Buttons = new Dictionary<string, (Action, Action)>
+    static readonly Dictionary<string, (Action Press, Action Release)> Buttons = new Dictionary<string, (Action, Action)>
     {
         ["forward"] = (() => Lifter.Instance.MoveForward(), () => Lifter.Instance.StopMoving()),
         ["back"] = (() => Lifter.Instance.MoveBackward(), () => Lifter.Instance.StopMoving()),
@@ -36,7 +36,7 @@ public static class Game
     /// <summary>
     /// Menu buttons: what clicking each does
     /// </summary>
-    public static readonly Dictionary<string, Action> MenuButtons = new Dictionary<string, Action>
+    static readonly Dictionary<string, Action> MenuButtons = new Dictionary<string, Action>
     {
         ["restart"] = () => GameManager.Instance.Restart(),
         ["app"] = () => MenuManager.Instance.GotoAppPage(),
