@@ -99,7 +99,7 @@ namespace UnityEngine
     public class Transform : Component
     {
         public Vector3 localPosition;
-        public Quaternion localRotation = Quaternion.identity;
+        Quaternion localRotation = Quaternion.identity;
         public Vector3 localScale = Vector3.one;
 
         Transform parentTransform;
