@@ -30,7 +30,7 @@ namespace UnityEngine
 
     public class MeshFilter : Component
     {
-        public Mesh mesh;
+        public Mesh sharedMesh;
     }
 
     public static class Physics

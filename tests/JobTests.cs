@@ -180,6 +180,7 @@ public class JobTests : Play
         Assert.Equal((5f, 2f, 7f), At(colliders[0].size));
         Assert.Equal((-2f, 0.5f, -3f), (colliders[4].center.x, colliders[4].center.y, colliders[4].center.z));
         Assert.Equal(type, type.Prefab.GetComponent<Box>().Type);
+        Assert.Same(GameManager.Instance.GetComponent<BoxMeshsImport>().Meshs[1], type.Prefab.GetComponent<MeshFilter>().sharedMesh);
     }
 
     [Fact]

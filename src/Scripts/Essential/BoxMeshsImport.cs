@@ -26,7 +26,7 @@ public class BoxMeshsImport : MonoBehaviour
             boxType.Prefab = Prefabs[i];
             boxTypes.Add(boxType);
 
-            Prefabs[i].GetComponent<MeshFilter>().mesh = Meshs[i];
+            Prefabs[i].GetComponent<MeshFilter>().sharedMesh = Meshs[i];
 
             Prefabs[i].GetComponent<Box>().Type = boxType;
 
