@@ -92,7 +92,7 @@ public class Lifter : MonoBehaviour
 			if (CheckLeftTurn())
 			{
 				LeaveTheBoxIfPossible();
-				transform.RotateAround(transform.TransformPoint(new Vector3(0, 0, 1)), new Vector3(0, 1, 0), -90);
+				transform.RotateAround(transform.TransformPoint(new Vector3(0, 0, 1)), Vector3.up, -90);
 				nextTurnTime = Time.time + 0.3f;
 				AudioManager.Instance.Play("turn", 0.2f);
 			}
@@ -108,7 +108,7 @@ public class Lifter : MonoBehaviour
 			if(CheckRightTurn())
 			{
 				LeaveTheBoxIfPossible();
-				transform.RotateAround(transform.TransformPoint(new Vector3(0, 0, 1)), new Vector3(0, 1, 0), 90);
+				transform.RotateAround(transform.TransformPoint(new Vector3(0, 0, 1)), Vector3.up, 90);
 				nextTurnTime = Time.time + 0.3f;
 				AudioManager.Instance.Play("turn", 0.2f);
 			}
@@ -174,7 +174,7 @@ public class Lifter : MonoBehaviour
 			}
 		}
 
-		if (liftingDown && Time.time > nextLiftTime && liftPos > 0 )
+		if (liftingDown && Time.time > nextLiftTime && liftPos > liftPosMin )
 		{
 			if (CheckForkBottom() && (!HasBox || CheckBoxesBottom()))
 			{
@@ -337,11 +337,9 @@ public class Lifter : MonoBehaviour
 
 		if (HasBox)
 		{
-			Box boxBox = mBox.GetComponent<Box>();
+			Vector3 boxPos = transform.InverseTransformPoint(mBoxBox.GetCenter());
 
-			Vector3 boxPos = transform.InverseTransformPoint(boxBox.GetCenter());
-
-			if (Physics.CheckBox(transform.TransformPoint(new Vector3(boxPos.z - 1, boxPos.y, -boxPos.x + 1)), boxBox.Type.HalfSize, mBox.rotation * Quaternion.Euler(Vector3.up * 90), BoxesLayer))
+			if (Physics.CheckBox(transform.TransformPoint(new Vector3(boxPos.z - 1, boxPos.y, -boxPos.x + 1)), mBoxBox.Type.HalfSize, mBox.rotation * Quaternion.Euler(Vector3.up * 90), BoxesLayer))
 			{
 				ret = false;
 			}
