@@ -10,7 +10,7 @@ public class CameraControll : MonoBehaviour
 
     //Private Variables
     private const int Height = 20;
-    private Vector3 Target = new Vector3(25, 20, 0);
+    private Vector3 Target = new Vector3(25, Height, 0);
     //Smoothdamp of speed
     [HideInInspector] public Vector3 Velocity = Vector3.zero;
 
@@ -51,13 +51,8 @@ public class CameraControll : MonoBehaviour
     /// <param name="amount"></param>
     public void Move(Vector2 amount)
     {
-        int x = 0;
-        int z = 0;
-
-
-        x = Mathf.RoundToInt(Target.x - amount.magnitude * Mathf.Cos(Vector2.Angle(new Vector2(-1,-1), amount) * Mathf.Deg2Rad));
-        z = Mathf.RoundToInt(Target.z - amount.magnitude * Mathf.Cos(Vector2.Angle(new Vector2(1,-1), amount) * Mathf.Deg2Rad));
-
+        int x = Mathf.RoundToInt(Target.x - amount.magnitude * Mathf.Cos(Vector2.Angle(new Vector2(-1,-1), amount) * Mathf.Deg2Rad));
+        int z = Mathf.RoundToInt(Target.z - amount.magnitude * Mathf.Cos(Vector2.Angle(new Vector2(1,-1), amount) * Mathf.Deg2Rad));
 
         Target = new Vector3(x, Height, z);
     }

@@ -171,9 +171,7 @@ public class GameManager : MonoBehaviour
     /// </summary>
     public void Load()
     {
-        DataBundle loadData = new DataBundle();
-
-        loadData = JsonUtility.FromJson<DataBundle>(PlayerPrefs.GetString("Data"));
+        DataBundle loadData = JsonUtility.FromJson<DataBundle>(PlayerPrefs.GetString("Data"));
 
         if(loadData.Boxes.Length != BoxesN)
         {
@@ -252,9 +250,7 @@ public class GameManager : MonoBehaviour
 
         for (int i = 0; i < BoxesN; i++)
         {
-            BoxData box = new BoxData();
-
-            saveData.Boxes[i] = box;
+            saveData.Boxes[i] = new BoxData();
             saveData.Boxes[i].Name = BoxesList[i].name;
             saveData.Boxes[i].TypeId = BoxesTypeIds[i];
             saveData.Boxes[i].Pos = BoxesList[i].position;
