@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The rules that the jobs rest on
+/// The rules that play rests on: what the lifter refuses, where a load is set down, piles, saved state, ads
 /// </summary>
 public class RuleTests : Play
 {

@@ -4,9 +4,9 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// One test a job of the game, as a player runs it from the start
+/// What a player does in the game, each run from the start
 /// </summary>
-public class JobTests : Play
+public class GameTests : Play
 {
     [Fact]
     public void StartDealsLevelTwoApartOnTheFloor()
